@@ -1,0 +1,28 @@
+/*
+ * When the sibling HurtCollider reports hitting a player, this component ends the session: it
+ * starts the outro, hides the result screen and flags the Photon room to be left.
+ */
+using BepInEx.Logging;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace PhysicalLobby;
+
+[RequireComponent(typeof(HurtCollider))]
+public class KickOnCollide : MonoBehaviour
+{
+    private HurtCollider _hurtCollider = null!;
+
+    private void Awake()
+    {
+        _hurtCollider = GetComponent<HurtCollider>();
+        _hurtCollider.onImpactPlayer.AddListener(KickSelf);
+    }
+
+    public void KickSelf()
+    {
+        GameDirector.instance.OutroStart();
+        ResultScreenUI.instance.Disable();
+        NetworkManager.instance.leavePhotonRoom = true;
+    }
+}

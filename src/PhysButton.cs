@@ -1,0 +1,81 @@
+/*
+ * Moves a button transform between a pressed and an unpressed local position, and plays a matching
+ * clip when one is set. Press and release are mirrored to other clients over Photon RPCs. The
+ * master client or a singleplayer game applies the change directly; every caller also sends the
+ * RPC to the other clients.
+ */
+using BepInEx.Logging;
+using Photon.Pun;
+using UnityEngine;
+
+namespace PhysicalLobby;
+
+public class PhysButton : MonoBehaviour
+{
+    public PhotonView? photonView;
+    public Transform? button;
+    public AudioSource? audioSource;
+    public AudioClip? on;
+    public AudioClip? off;
+    public Vector3 buttonPressIn = Vector3.zero;
+    public Vector3 buttonUnpressed = Vector3.zero;
+
+    private void Start()
+    {
+        if (!button)
+            return;
+
+        // A zero vector means unset, so the button's starting position becomes the rest pose; an
+        // unpressed position of exactly the origin can therefore never be configured.
+        if (buttonUnpressed == Vector3.zero)
+            buttonUnpressed = button.localPosition;
+
+        if (!photonView)
+            photonView = GetComponent<PhotonView>();
+    }
+    
+
+    public void ButtonPress()
+    {
+        // RpcTarget.Others excludes the sender, so only the master or singleplayer branch moves
+        // the button on this machine; a plain client only sends the RPC.
+        if (SemiFunc.IsMasterClientOrSingleplayer())
+            ButtonPressRpc();
+
+        // With no PhotonView the null-conditional skips the RPC, and the press stays local.
+        this.photonView?.RPC("ButtonPressRpc", RpcTarget.Others);
+    }
+
+    [PunRPC]
+    public void ButtonPressRpc()
+    {
+        if (!button)
+            return;
+
+        button.localPosition = buttonPressIn;
+        if (!audioSource || !on)
+            return;
+        audioSource.clip = on;
+        audioSource.Play();
+    }
+
+    public void ButtonRelease()
+    {
+        if (SemiFunc.IsMasterClientOrSingleplayer())
+            ButtonReleaseRpc();
+
+        this.photonView?.RPC("ButtonReleaseRpc", RpcTarget.Others);
+    }
+
+    [PunRPC]
+    public void ButtonReleaseRpc()
+    {
+        if (!button)
+            return;
+        button.localPosition = buttonUnpressed;
+        if (!audioSource || !off)
+            return;
+        audioSource.clip = off;
+        audioSource.Play();
+    }
+}

@@ -5,7 +5,6 @@
  */
 using HarmonyLib;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.Events;
 
 namespace PhysicalLobby;

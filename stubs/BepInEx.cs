@@ -27,7 +27,7 @@ namespace BepInEx
 
         protected BaseUnityPlugin()
         {
-            var metadata = GetType().GetCustomAttribute<BepInPlugin>()!;
+            var metadata = GetType().GetCustomAttribute<BepInPlugin>();
             Info = new PluginInfo { Metadata = metadata, Location = GetType().Assembly.Location };
             Logger = new ManualLogSource(metadata.Name);
         }

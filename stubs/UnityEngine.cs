@@ -23,7 +23,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new();
-        public Transform transform => GetComponent<Transform>()!;
+        public Transform transform => GetComponent<Transform>();
 
         public GameObject(string name = "")
         {
@@ -36,7 +36,7 @@ namespace UnityEngine
         // Adds the component and calls its Awake; a RectTransform takes the place of the Transform.
         public Component AddComponent(Type type)
         {
-            var component = (Component)Activator.CreateInstance(type)!;
+            var component = (Component)Activator.CreateInstance(type);
             if (component is Transform)
                 components.RemoveAll(c => c is Transform);
             component.gameObject = this;

@@ -37,6 +37,7 @@ public class RoomTests : Scene
         master.ButtonPress();
         Assert.All([master, other], b => Assert.Equal(In, b.button!.localPosition));
         Assert.All([master, other], b => Assert.Same(b.on, b.audioSource!.clip));
+        Assert.True(other.audioSource!.isPlaying);
         master.ButtonRelease();
         Assert.All([master, other], b => Assert.Equal(Up, b.button!.localPosition));
         Assert.All([master, other], b => Assert.Same(b.off, b.audioSource!.clip));

@@ -155,7 +155,7 @@ public class FlashlightController : MonoBehaviour
 
 public class MenuPlayerHead : MonoBehaviour
 {
-    public Transform focusPoint = null!, myFocusPoint;
+    public Transform focusPoint, myFocusPoint;
 }
 
 public class MenuPlayerListed : MonoBehaviour

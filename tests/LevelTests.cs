@@ -45,16 +45,20 @@ public class LevelTests : Scene
         Assert.Equal(new Vector3(1, 2, 3), fresh.transform.localPosition);
     }
 
-    [Theory]
-    [InlineData(null, true)]
-    [InlineData("shop", true)]
-    [InlineData("plain", false)]
-    public void FlashlightTreatsTheLobbyMenuAsTheShop(string? level, bool shopLight)
+    [Fact]
+    public void FlashlightTreatsTheLobbyMenuAsTheShop()
     {
-        Run(level == "shop" ? Shop : level == "plain" ? Plain : null);
+        Assert.True(ShopLight(null));
+        Assert.True(ShopLight(Shop));
+        Assert.False(ShopLight(Plain));
+    }
+
+    private static bool ShopLight(Level? level)
+    {
+        Run(level);
         var flashlight = Add<FlashlightController>();
         flashlight.gameObject.SendMessage("Update");
-        Assert.Equal(shopLight, flashlight.shopLight);
+        return flashlight.shopLight;
     }
 
     [Fact]

@@ -31,6 +31,7 @@ public class PluginTests : Scene
         Assert.Contains(error, log);
         Assert.DoesNotContain("has loaded", log);
         Assert.Equal(19, Patches());
+        Directory.Delete(folder, true);
     }
 
     [Fact]

@@ -1,8 +1,7 @@
 /*
  * Moves a button transform between a pressed and an unpressed local position, and plays a matching
  * clip when one is set. Press and release are mirrored to other clients over Photon RPCs. The
- * master client or a singleplayer game applies the change directly; every caller also sends the
- * RPC to the other clients.
+ * caller applies the change directly and also sends the RPC to the other clients.
  */
 using BepInEx.Logging;
 using Photon.Pun;
@@ -37,10 +36,8 @@ public class PhysButton : MonoBehaviour
 
     public void ButtonPress()
     {
-        // RpcTarget.Others excludes the sender, so only the master or singleplayer branch moves
-        // the button on this machine; a plain client only sends the RPC.
-        if (SemiFunc.IsMasterClientOrSingleplayer())
-            ButtonPressRpc();
+        // RpcTarget.Others excludes the sender, so the button on this machine is moved here.
+        ButtonPressRpc();
 
         // With no PhotonView the null-conditional skips the RPC, and the press stays local.
         this.photonView?.RPC("ButtonPressRpc", RpcTarget.Others);
@@ -61,8 +58,7 @@ public class PhysButton : MonoBehaviour
 
     public void ButtonRelease()
     {
-        if (SemiFunc.IsMasterClientOrSingleplayer())
-            ButtonReleaseRpc();
+        ButtonReleaseRpc();
 
         this.photonView?.RPC("ButtonReleaseRpc", RpcTarget.Others);
     }

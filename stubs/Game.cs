@@ -41,12 +41,11 @@ public class RunManager : MonoBehaviour
 
 public static class SemiFunc
 {
-    public static bool masterClientOrSingleplayer = true, textInputActive;
+    public static bool textInputActive;
 
     public static bool MenuLevel() => RunIsLobbyMenu() || RunManager.instance.levelCurrent == RunManager.instance.levelMainMenu;
     public static bool RunIsLobbyMenu() => RunManager.IsLobbyMenu();
     public static bool RunIsShop() => RunManager.instance.levelCurrent == RunManager.instance.levelShop;
-    public static bool IsMasterClientOrSingleplayer() => masterClientOrSingleplayer;
     public static bool NoTextInputsActive() => !textInputActive;
 }
 

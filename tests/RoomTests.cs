@@ -30,23 +30,21 @@ public class RoomTests : Scene
     [Fact]
     public void ButtonPressAndReleaseReachTheOtherClients()
     {
-        var master = Button();
+        var client = Button();
         var other = Button();
-        Assert.Equal(Up, master.buttonUnpressed);
+        Assert.Equal(Up, client.buttonUnpressed);
 
-        master.ButtonPress();
-        Assert.All([master, other], b => Assert.Equal(In, b.button!.localPosition));
-        Assert.All([master, other], b => Assert.Same(b.on, b.audioSource!.clip));
+        client.ButtonPress();
+        Assert.All([client, other], b => Assert.Equal(In, b.button!.localPosition));
+        Assert.All([client, other], b => Assert.Same(b.on, b.audioSource!.clip));
         Assert.True(other.audioSource!.isPlaying);
-        master.ButtonRelease();
-        Assert.All([master, other], b => Assert.Equal(Up, b.button!.localPosition));
-        Assert.All([master, other], b => Assert.Same(b.off, b.audioSource!.clip));
+        client.ButtonRelease();
+        Assert.All([client, other], b => Assert.Equal(Up, b.button!.localPosition));
+        Assert.All([client, other], b => Assert.Same(b.off, b.audioSource!.clip));
 
-        SemiFunc.masterClientOrSingleplayer = false;
-        master.ButtonPress();
-        Assert.Equal(Up, master.button!.localPosition);
-        Assert.Equal(In, other.button!.localPosition);
-        Object.Destroy(master.gameObject);
+        other.ButtonPress();
+        Assert.All([client, other], b => Assert.Equal(In, b.button!.localPosition));
+        Object.Destroy(client.gameObject);
         Object.Destroy(other.gameObject);
     }
 

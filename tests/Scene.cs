@@ -49,7 +49,6 @@ public abstract class Scene : IDisposable
         PhysicalLobbyState.Instance = null;
         MenuManager.instance = null;
         PlayerAvatar.instance = null!;
-        SemiFunc.masterClientOrSingleplayer = true;
         SemiFunc.textInputActive = false;
         Input.keysDown.Clear();
     }

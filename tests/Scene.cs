@@ -16,7 +16,7 @@ public abstract class Scene : IDisposable
     {
         var manager = new GameObject("BepInEx_Manager");
         LoadLog = Output(() => manager.AddComponent<PhysicalLobby.PhysicalLobby>());
-        Plugin = manager.GetComponent<PhysicalLobby.PhysicalLobby>()!;
+        Plugin = manager.GetComponent<PhysicalLobby.PhysicalLobby>();
     }
 
     // The game's RunManager, woken, in the given level; the lobby menu (the bundle's) by default.
@@ -48,7 +48,7 @@ public abstract class Scene : IDisposable
     {
         PhysicalLobbyState.Instance = null;
         MenuManager.instance = null;
-        PlayerAvatar.instance = null!;
+        PlayerAvatar.instance = null;
         SemiFunc.textInputActive = false;
         Input.keysDown.Clear();
     }

@@ -366,21 +366,5 @@ namespace PhysicalLobby
             // there.
             return !SemiFunc.RunIsLobbyMenu();
         }
-
-        public void MaybeOnDestroy()
-        {
-        }
-        public void MaybeOnUpdate()
-        {
-        }
-        public void MaybeOnUpdate2()
-        {
-        }
-        public void MaybeOnUpdate1()
-        {
-        }
-        public void EnsureMaybeOnUpdate()
-        {
-        }
     }
 }

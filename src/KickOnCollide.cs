@@ -2,9 +2,7 @@
  * When the sibling HurtCollider reports hitting a player, this component ends the session: it
  * starts the outro, hides the result screen and flags the Photon room to be left.
  */
-using BepInEx.Logging;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace PhysicalLobby;
 

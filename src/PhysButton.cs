@@ -3,7 +3,6 @@
  * clip when one is set. Press and release are mirrored to other clients over Photon RPCs. The
  * caller applies the change directly and also sends the RPC to the other clients.
  */
-using BepInEx.Logging;
 using Photon.Pun;
 using UnityEngine;
 
@@ -40,7 +39,7 @@ public class PhysButton : MonoBehaviour
         ButtonPressRpc();
 
         // With no PhotonView the null-conditional skips the RPC, and the press stays local.
-        this.photonView?.RPC("ButtonPressRpc", RpcTarget.Others);
+        photonView?.RPC("ButtonPressRpc", RpcTarget.Others);
     }
 
     [PunRPC]
@@ -60,7 +59,7 @@ public class PhysButton : MonoBehaviour
     {
         ButtonReleaseRpc();
 
-        this.photonView?.RPC("ButtonReleaseRpc", RpcTarget.Others);
+        photonView?.RPC("ButtonReleaseRpc", RpcTarget.Others);
     }
 
     [PunRPC]

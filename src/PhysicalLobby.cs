@@ -50,7 +50,7 @@ namespace PhysicalLobby
 
             try
             {
-                LoadAssetBundle(System.IO.Path.Join(System.IO.Path.GetDirectoryName(Info.Location), AssetBundleName));
+                LoadAssetBundle(Path.Join(Path.GetDirectoryName(Info.Location), AssetBundleName));
                 LoadAssetsFromBundle();
             }
             catch (Exception e)

@@ -28,7 +28,7 @@ namespace PhysicalLobby
         /// <summary>
         /// Set in Awake; the static patch methods reach the plugin's level and logger through it.
         /// </summary>
-        internal new static PhysicalLobby Instance { get; private set; } = null!;
+        internal static PhysicalLobby Instance { get; private set; } = null!;
         internal new static ManualLogSource Logger => Instance._logger;
         private ManualLogSource _logger => base.Logger;
         internal Harmony? Harmony { get; set; }
